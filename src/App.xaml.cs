@@ -8,7 +8,7 @@ using Fenberia.Controls;
 using Fenberia.Data;
 using Fenberia.Helpers;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NCLog;
 using SelfUpdater.Settings;
 using SelfUpdater.ViewModel;
