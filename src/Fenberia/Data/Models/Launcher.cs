@@ -1,0 +1,6 @@
+namespace Fenberia.Data.Models
+{
+    public class Launcher : GameInfo
+    {
+    }
+}
