@@ -199,7 +199,10 @@ namespace SelfUpdater.ViewModel
             Logger.Instance.Debug("Finish SelfUpdater");
             AppInsights.TrackPageView("Update Finish");
 
-            ExecuteLauncher();
+            // A file that fails its hash check has already shown its error; the launcher is not
+            // started then.
+            if (await ValidateFileHashes())
+                ExecuteLauncher();
             Application.Current.Shutdown();
         }
 
