@@ -182,8 +182,8 @@ namespace SelfUpdater.ViewModel
             _Updater.UpdateComplete += () =>
             {
                 SelfUpdateStatus = SelfUpdateStatus.Update;
-                // Restarts the launcher and shuts down; both happen even if the launcher fails to
-                // start.
+                // Restarts the launcher and shuts down; a launcher that fails to start is reported
+                // in an alert first.
                 FinishUpdateAsync();
             };
 
@@ -201,15 +201,15 @@ namespace SelfUpdater.ViewModel
 
             // A file that fails its hash check has already shown its error; the launcher is not
             // started then.
-            if (await ValidateFileHashes())
-                ExecuteLauncher();
+            if (await ValidateFileHashes() && !ExecuteLauncher())
+                await DialogHelper.OpenAlertDialogAsync(DynamicResource.Instance["ExecuteLauncherFailed"]);
             Application.Current.Shutdown();
         }
 
 
         /// <summary>
         /// Starts the launcher again with the arguments this updater received. Returns false when
-        /// the start throws, and the caller ignores the result.
+        /// the start throws; the exception is logged.
         /// </summary>
         private bool ExecuteLauncher()
         {
@@ -228,8 +228,9 @@ namespace SelfUpdater.ViewModel
                 Logger.Instance.Debug($@"ExecuteLauncher : {_UpdateLocation}, Arguments : {commandArgs}");
                 _LauncherProcess.Start();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Instance.Error(ex);
                 return false;
             }
 
