@@ -122,9 +122,9 @@ namespace SelfUpdater.Settings
 
             // Each option falls back to its default when absent, so a second Parse call never
             // keeps a value from the first.
-            if (args.TryGetValue("LauncherID", out string value))
+            if (args.TryGetValue("LauncherID", out string launcherId))
             {
-                this.LauncherId = value;
+                this.LauncherId = launcherId;
             }
             else
             {
@@ -132,9 +132,9 @@ namespace SelfUpdater.Settings
             }
 
             // update path
-            if (args.TryGetValue("UpdateLocation", out string value1))
+            if (args.TryGetValue("UpdateLocation", out string updatePath))
             {
-                this.UpdatePath = value1;
+                this.UpdatePath = updatePath;
             }
             else
             {
@@ -142,9 +142,9 @@ namespace SelfUpdater.Settings
             }
 
             // locale update path
-            if (args.TryGetValue("LUpdateAddr", out string value2))
+            if (args.TryGetValue("LUpdateAddr", out string lUpdateAddr))
             {
-                this.LUpdateAddr = value2;
+                this.LUpdateAddr = lUpdateAddr;
             }
             else
             {
@@ -173,13 +173,13 @@ namespace SelfUpdater.Settings
 
             // Start from the default so that an absent ServiceNetwork option yields Prod.
             ServiceNetworks network = DefaultServiceNetwork;
-            if (args.TryGetValue("ServiceNetwork", out string value3))
+            if (args.TryGetValue("ServiceNetwork", out string serviceNetworkName))
             {
                 // Case-insensitive, so "prod" and "PROD" both parse. A failed parse leaves network
                 // at the enum's zero value, which is why it is reset on the next lines.
-                if (!Enum.TryParse(value3, true, out network))
+                if (!Enum.TryParse(serviceNetworkName, true, out network))
                 {
-                    NCLog.Logger.Instance.Debug("ServiceNetworkhas wrong value:" + value3);
+                    NCLog.Logger.Instance.Debug("ServiceNetworkhas wrong value:" + serviceNetworkName);
                     network = DefaultServiceNetwork;
                 }
             }
