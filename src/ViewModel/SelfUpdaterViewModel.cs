@@ -56,9 +56,8 @@ namespace SelfUpdater.ViewModel
             _UpdateLocation = updateLocation;
             var serviceProvider = new GameInfoServiceClient(new US4GameInfoProvider());
             var serviceRegion = ServiceRegions.FindByName(AppArgs.Instance.ServiceRegion);
-            var catalogUri = serviceRegion.Name;
             var serviceNetwork = AppArgs.Instance.ServiceNetwork;
-            var xmlData = LauncherCatalogLoader.GetStream(catalogUri, serviceNetwork.ToString().ToLower());
+            var xmlData = LauncherCatalogLoader.GetStream(serviceRegion.Name, serviceNetwork.ToString().ToLower());
             // The catalogue XML is parsed for the region named in the arguments; if the result is
             // not a Launcher, the run stops with an alert.
             var gameInfo = await serviceProvider.ServiceProvider.GetLauncherAsync(XmlHelper.GetXmlFromStream(xmlData), serviceRegion);
@@ -130,10 +129,10 @@ namespace SelfUpdater.ViewModel
 
             };
 
-            _Updater.UpdateError += delegate (UpdateErrorData UpdateErrorData)
+            _Updater.UpdateError += delegate (UpdateErrorData updateErrorData)
             {
-                var id = UpdateErrorData.ErrorCode;
-                var errMsg = UpdateErrorData.DetailErrorMsg;
+                var id = updateErrorData.ErrorCode;
+                var errMsg = updateErrorData.DetailErrorMsg;
                 // The numeric error code selects both the resource string, for example 5 giving
                 // "NCUpdater5", and the enum name sent with the dialog.
                 string errorCode = $@"NCUpdater{id}";
@@ -216,8 +215,7 @@ namespace SelfUpdater.ViewModel
             try
             {
                 var commandArgs = AppArgs.Instance.CommandArgs;
-                ProcessStartInfo startInfo = null;
-                startInfo = new ProcessStartInfo(_UpdateLocation, commandArgs);
+                ProcessStartInfo startInfo = new ProcessStartInfo(_UpdateLocation, commandArgs);
 
                 _LauncherProcess = new Process()
                 {
@@ -255,13 +253,13 @@ namespace SelfUpdater.ViewModel
             manifest.ParseInfoMap(filePath);
             // Only entries with FileHashCheck equal to 1 are checked.
             var fileInfoList = manifest.GetList().FindAll(x => x.Value.FileHashCheck == 1);
-            foreach (var fielInfoPair in fileInfoList)
+            foreach (var fileInfoPair in fileInfoList)
             {
-                var fileFullPath = _Launcher.InstallPath + @"\" + fielInfoPair.Value.FileName;
+                var fileFullPath = _Launcher.InstallPath + @"\" + fileInfoPair.Value.FileName;
                 // If two entries resolve to the same path, only the first hash is kept.
                 if (!dicFileHashes.ContainsKey(fileFullPath))
                 {
-                    dicFileHashes.Add(fileFullPath, fielInfoPair.Value.FileHash);
+                    dicFileHashes.Add(fileFullPath, fileInfoPair.Value.FileHash);
 
                 }
             }
