@@ -3,6 +3,7 @@ namespace SelfUpdater.Converters
     using System;
     using System.Windows.Data;
     using Fenberia.Controls;
+    using SelfUpdater.Models;
 
     /// <summary>
     /// Maps a self-update stage number to the localized text for the progress bar.
@@ -21,18 +22,17 @@ namespace SelfUpdater.Converters
             string text;
             switch (status)
             {
-                case 0:
+                case (int)SelfUpdateStatus.Prepare:
                     text = DynamicResource.Instance.SelfupdateProgressbarCheck;
                     break;
-                case 1:
+                case (int)SelfUpdateStatus.Update:
                     text = DynamicResource.Instance.SelfupdateProgressbarProgress;
                     break;
-                // Stage 2 corresponds to SelfUpdateStatus.Recover, which is shown as file
-                // checking.
-                case 2:
+                // Recover is shown as file checking.
+                case (int)SelfUpdateStatus.Recover:
                     text = DynamicResource.Instance.SelfupdateProgressbarFileChecking;
                     break;
-                // Any unknown stage falls back to the same text as stage 0, so the bar is never
+                // Any unknown stage falls back to the same text as Prepare, so the bar is never
                 // left blank.
                 default:
                     text = DynamicResource.Instance.SelfupdateProgressbarCheck;
